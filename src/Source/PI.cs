@@ -245,7 +245,7 @@ public class PI : iJ2BasePI, IIBSPI, iJ2BaseSettingsPI, iPopulateTransactionLine
 
    #region " About "
 
-   string IIBSPI.Name => throw new NotImplementedException();
+   string IIBSPI.Name => AboutFullName;
 
    public byte SortOrder
    {
