@@ -68,7 +68,7 @@ namespace IBS_DAL
         {
             string tKey = Regex.Match(command, @"'(\w+)' as VPKey").Groups[1].Value;
             string tSubKey = Regex.Match(command, @"'(\w+)' as VPSubKey").Groups[1].Value;
-            var oRow = ViewParameters.FirstOrDefault(p => p.VPSPID == SPID && p.VPKey == tKey && p.VPSubKey == tSubKey);
+            var oRow = Row(tKey, tSubKey);
             if (oRow == null)
             {
                 oRow = new ViewParameter { VPSPID = SPID, VPKey = tKey, VPSubKey = tSubKey };
@@ -92,7 +92,9 @@ namespace IBS_DAL
             }
         }
 
-        private string Parameter(string subKey) =>
-            ViewParameters.SingleOrDefault(p => p.VPSPID == SPID && p.VPKey == "vSalesBySupplier" && p.VPSubKey == subKey)?.VPValue;
+        private string Parameter(string subKey) => Row("vSalesBySupplier", subKey)?.VPValue;
+
+        private ViewParameter Row(string key, string subKey) =>
+            ViewParameters.SingleOrDefault(p => p.VPSPID == SPID && p.VPKey == key && p.VPSubKey == subKey);
     }
 }
