@@ -36,6 +36,7 @@ static class Program
             {
                 ((iJ2BaseSettingsPI)oPlugin).EditSettings();
                 Console.WriteLine(File.ReadAllText(SettingFile(oPlugin, "General")));
+                Console.WriteLine($"SortOrder: {oListed.SortOrder}");
             }
             else if (args.Length == 2)
             {

@@ -113,8 +113,10 @@ public class PITests
     public void EditSettings_OKWritesBackTheEditedSettings()
     {
         _Plugin.PropertyGridSettings += (sender, e) => { ((clsPluginSettings)sender).SortOrder = 5; e.Cancel = false; };
+        Assert.Equal(100, _Plugin.SortOrder);
         _Plugin.EditSettings();
         Assert.Contains("<SortOrder>5</SortOrder>", _Stored);
+        Assert.Equal(5, _Plugin.SortOrder);
     }
 
     [Fact]

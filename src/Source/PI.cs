@@ -238,6 +238,7 @@ public class PI : iJ2BasePI, IIBSPI, iJ2BaseSettingsPI, iPopulateTransactionLine
             oE.SettingValue = oSettings.SerializeToXML();
             oE.SettingAction = PluginSettingsEventArgs.enumSettingAction.ceWrite;
             RaiseSettingAction(ref oE);
+            _Settings = oSettings;
          }
       }
    }
