@@ -150,21 +150,21 @@ namespace J2_Populate_from_Sales_PI
 
         public static clsPluginSettings DeserializeFromXML(string XMLString)
         {
-            clsPluginSettings DeserializeFromXML;
+            clsPluginSettings oSettings;
             XmlSerializer XML = new XmlSerializer(typeof(clsPluginSettings));
             using (MemoryStream oMemoryStream = new MemoryStream())
             {
                 oMemoryStream.Write(Encoding.ASCII.GetBytes(XMLString), 0, XMLString.Length);
                 oMemoryStream.Seek(0L, SeekOrigin.Begin);
-                DeserializeFromXML = (oMemoryStream.Length > 0L) ? ((clsPluginSettings)XML.Deserialize(oMemoryStream)) : (new clsPluginSettings());
+                oSettings = (oMemoryStream.Length > 0L) ? ((clsPluginSettings)XML.Deserialize(oMemoryStream)) : (new clsPluginSettings());
                 oMemoryStream.Close();
             }
-            return DeserializeFromXML;
+            return oSettings;
         }
 
         public string SerializeToXML()
         {
-            string SerializeToXML = "";
+            string tXML = "";
             try
             {
                 XmlSerializer XML = new XmlSerializer(GetType());
@@ -172,7 +172,7 @@ namespace J2_Populate_from_Sales_PI
                 {
                     XML.Serialize(oMemoryStream, this);
                     oMemoryStream.Seek(0L, SeekOrigin.Begin);
-                    SerializeToXML = new StreamReader(oMemoryStream, Encoding.UTF8).ReadToEnd();
+                    tXML = new StreamReader(oMemoryStream, Encoding.UTF8).ReadToEnd();
                     oMemoryStream.Close();
                 }
             }
@@ -184,7 +184,7 @@ namespace J2_Populate_from_Sales_PI
                 ProjectData.ClearProjectError();
             }
 
-            return SerializeToXML;
+            return tXML;
         }
     }
 } // End Namespace J2_Populate_from_Sales_PI

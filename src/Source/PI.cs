@@ -102,8 +102,8 @@ public class PI : iJ2BasePI, IIBSPI, iJ2BaseSettingsPI, iPopulateTransactionLine
 
    public string GetMenu(enumLedger Ledger, enumSubLedger SubLedger)
    {
-      string GetMenu;
-      GetMenu = "";
+      string tMenu;
+      tMenu = "";
       GetSettings();
       switch (Ledger)
       {
@@ -136,7 +136,7 @@ public class PI : iJ2BasePI, IIBSPI, iJ2BaseSettingsPI, iPopulateTransactionLine
                         }
                         case IBS_DAL.enumSubLedger.Orders:
                         {
-                           GetMenu = "... from Sales";
+                           tMenu = "... from Sales";
                               break;
                         }
 
@@ -154,7 +154,7 @@ public class PI : iJ2BasePI, IIBSPI, iJ2BaseSettingsPI, iPopulateTransactionLine
                    }
       }
 
-      return GetMenu;
+      return tMenu;
    }
 
    #region " ISettings "
