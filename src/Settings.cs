@@ -179,7 +179,6 @@ namespace J2_Populate_from_Sales_PI
             catch (System.Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                System.Exception eX = ex;
                 Debugger.Break();
                 ProjectData.ClearProjectError();
             }

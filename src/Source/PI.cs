@@ -61,7 +61,6 @@ public class PI : iJ2BasePI, IIBSPI, iJ2BaseSettingsPI, iPopulateTransactionLine
             throw new myAppException("Date from must be smaller than date to!");
          }
 
-         tSQLCode = "";
          tSQLCode = @"MERGE INTO [ViewParameters] vp
                                     USING (SELECT @@spid as VPSPID, 'vSalesBySupplier' as VPKey, 'Supplier' as VPSubKey, {0} as VPValue) datum
                                     ON vp.VPSPID = datum.VPSPID AND vp.VPKey = datum.VPKey and vp.VPSubKey = datum.VPSubKey
@@ -225,7 +224,6 @@ public class PI : iJ2BasePI, IIBSPI, iJ2BaseSettingsPI, iPopulateTransactionLine
    {
       clsPluginSettings oSettings;
       PluginSettingsEventArgs oE;
-      oSettings = null;
       oE = new PluginSettingsEventArgs() { SettingAction = PluginSettingsEventArgs.enumSettingAction.ceRead, Plugin = this, SettingName = "General" };
       RaiseSettingAction(ref oE);
       if (oE.SettingValue != null)
