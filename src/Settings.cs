@@ -1,6 +1,4 @@
 using IBSPI;
-using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
@@ -176,11 +174,9 @@ namespace J2_Populate_from_Sales_PI
                     oMemoryStream.Close();
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
-                ProjectData.SetProjectError(ex);
                 Debugger.Break();
-                ProjectData.ClearProjectError();
             }
 
             return tXML;

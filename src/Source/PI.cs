@@ -4,8 +4,6 @@ using NORVORA;
 using NORVORA.J2Errors;
 using J2BasePI;
 using J2BasePI.App_Library;
-using Microsoft.VisualBasic;
-using Microsoft.VisualBasic.CompilerServices;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -92,7 +90,7 @@ public class PI : iJ2BasePI, IIBSPI, iJ2BaseSettingsPI, iPopulateTransactionLine
          {
             Item oTransactionLine;
             oTransactionLine = oTransaction.TransactionLines.AddNew();
-            oTransactionLine.Type = Conversions.ToString(iSales.TLTranType.Value);
+            oTransactionLine.Type = iSales.TLTranType.Value.ToString();
             oTransactionLine.Code = iSales.TLRefCode;
             oTransactionLine.Qty = iSales.TLSalesQty.Value;
          }
